@@ -36,10 +36,10 @@ namespace DG.Tweening
                 tweens.Clear();
                 instance = new GameObject("[DOTween]").AddComponent<DOTweenComponent>();
             }
-            var tween = new Tweener { target = target, duration = duration, apply = setter };
+            var tween = new Tweener { target = target, duration = duration };
             float start = 0;
             tween.begin = () => start = getter();
-            tween.apply = p => setter(start + (end - start) * p);
+            tween.apply = p => setter(p >= 1 ? end : start + (end - start) * p);
             tweens.Add(tween);
             return tween;
         }
