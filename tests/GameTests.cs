@@ -121,7 +121,7 @@ public class GameTests
         Run("click startBtn");
         Vector3 hole = Game.Hole.transform.position, camera = Game.CameraTR.position;
         DropIntoHole();
-        Assert.True(GameObject.Find("perfect") != null);
+        Assert.True(GameObject.Find("perfect") != null && Game.Hole.saHuaEffect.GetComponent<ParticleSystem>().isPlaying);
         string screen = Run("wait 3");
         Assert.Contains("score=1 coins=0 shots=0", screen);
         Assert.Equal(1, PlayerPrefs.GetInt("BestScore"));

@@ -51,20 +51,6 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go)
-            {
-                go.transform.SetParent(null, false);
-                go.Leave();
-            }
-            else if (obj is Component c)
-            {
-                c.gameObject.components.Remove(c);
-                c.destroyed = true;
-            }
-        }
-
         public static void DontDestroyOnLoad(Object target) { }
     }
 
@@ -194,7 +180,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { gameObject.GetComponentsInChildren(includeInactive, result); }
 
         public T GetComponentInParent<T>()
@@ -236,11 +221,7 @@ namespace UnityEngine
             set { localPosition = parent_ == null ? value : value - parent_.position; }
         }
 
-        public Transform parent
-        {
-            get { return parent_; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get { return parent_; } }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
