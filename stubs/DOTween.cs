@@ -105,10 +105,15 @@ namespace DG.Tweening
             return DOTweenComponent.Add(image, duration, () => image.fillAmount, f => image.fillAmount = f, endValue);
         }
 
-        // The text is typed out from its start as the tween runs.
+        // The new text is typed over the old one as the tween runs.
         public static Tweener DOText(this Text text, string endValue, float duration)
         {
-            return DOTweenComponent.Add(text, duration, () => 0f, p => text.text = endValue.Substring(0, (int)Math.Round(endValue.Length * p)), 1f);
+            string start = "";
+            return DOTweenComponent.Add(text, duration, () => { start = text.text; return 0f; }, p =>
+            {
+                int n = (int)Math.Round(endValue.Length * p);
+                text.text = endValue.Substring(0, n) + (start.Length > n ? start.Substring(n) : "");
+            }, 1f);
         }
     }
 }
