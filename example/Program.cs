@@ -84,9 +84,9 @@ public static class Program
         heightLine.GetComponent<BoxCollider2D>().isTrigger = true;
         heightLine.GetComponent<BoxCollider2D>().size = new Vector2(200, 0.2f);
 
-        Make("BGManager", null, 0, 32, typeof(BGManager));
-        Make("CoinManager", null, 0, 0, typeof(CoinManager));
-        Make("AdsDemo", null, 0, 0, typeof(AdsDemo));
+        GameObject bgManager = Make("BGManager", null, 0, 32, typeof(BGManager));
+        GameObject coinManager = Make("CoinManager", null, 0, 0, typeof(CoinManager));
+        GameObject ads = Make("AdsDemo", null, 0, 0, typeof(AdsDemo));
         GameObject controller = Make("GameController", null, 0, 0, typeof(GameController));
 
         var holeScript = hole.AddComponent<Hole>();
@@ -121,9 +121,9 @@ public static class Program
         game.player = player;
         game.randomPos = randomScript;
         game.heightLine = heightLine.transform;
-        game.coinManager = GameObject.Find("CoinManager").GetComponent<CoinManager>();
-        game.BGManager = GameObject.Find("BGManager").GetComponent<BGManager>();
-        game.adsDemo = GameObject.Find("AdsDemo").GetComponent<AdsDemo>();
+        game.coinManager = coinManager.GetComponent<CoinManager>();
+        game.BGManager = bgManager.GetComponent<BGManager>();
+        game.adsDemo = ads.GetComponent<AdsDemo>();
     }
 
     /// <summary>Runs one command and returns what the screen shows after it.</summary>

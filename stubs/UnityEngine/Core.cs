@@ -76,7 +76,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
         public static int Max(int a, int b) { return Math.Max(a, b); }
@@ -123,7 +122,10 @@ namespace UnityEngine
             get
             {
                 foreach (GameObject go in Engine.objects)
-                    if (go.tag == "MainCamera" && go.activeInHierarchy && go.GetComponent<Camera>() != null) return go.GetComponent<Camera>();
+                {
+                    Camera camera = go.GetComponent<Camera>();
+                    if (go.tag == "MainCamera" && go.activeInHierarchy && camera != null) return camera;
+                }
                 return null;
             }
         }

@@ -153,13 +153,13 @@ namespace UnityEngine
             return copy;
         }
 
-        // Puts this hierarchy into the running scene and wakes what is active.
-        internal void Enter()
+        // Puts this hierarchy into the running scene, then wakes what is active.
+        internal void Enter(bool wake = true)
         {
             inScene = true;
             Engine.objects.Add(this);
-            foreach (Transform child in transform.children) child.gameObject.Enter();
-            if (transform.parent == null || transform.parent.gameObject.inScene) Engine.Awaken(this);
+            foreach (Transform child in transform.children) child.gameObject.Enter(false);
+            if (wake) Engine.Awaken(this);
         }
 
         internal void Leave()

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool touching;
         internal Vector2 contactNormal;
         internal HashSet<Collider2D> contacts = new HashSet<Collider2D>(), triggers = new HashSet<Collider2D>();
-        internal override void OnCloned() { contacts = new HashSet<Collider2D>(); triggers = new HashSet<Collider2D>(); }
     }
 
     public class Collider2D : Behaviour
@@ -127,16 +126,18 @@ namespace UnityEngine
             HashSet<Collider2D> oldContacts = rb.contacts, oldTriggers = rb.triggers;
             rb.contacts = contacts;
             rb.triggers = triggers;
+            // Each message goes to the scripts on both objects, naming the other one's collider.
+            void Tell(string method, Collider2D other, object toBody, object toOther)
+            {
+                Engine.Send(rb.gameObject, method, toBody);
+                Engine.Send(other.gameObject, method, toOther);
+            }
             foreach (Collider2D c in contacts)
-                if (!oldContacts.Contains(c))
-                {
-                    Engine.Send(rb.gameObject, "OnCollisionEnter2D", new Collision2D { collider = c });
-                    Engine.Send(c.gameObject, "OnCollisionEnter2D", new Collision2D { collider = circle });
-                }
+                if (!oldContacts.Contains(c)) Tell("OnCollisionEnter2D", c, new Collision2D { collider = c }, new Collision2D { collider = circle });
             foreach (Collider2D c in triggers)
-                if (!oldTriggers.Contains(c)) { Engine.Send(rb.gameObject, "OnTriggerEnter2D", c); Engine.Send(c.gameObject, "OnTriggerEnter2D", circle); }
+                if (!oldTriggers.Contains(c)) Tell("OnTriggerEnter2D", c, c, circle);
             foreach (Collider2D c in oldTriggers)
-                if (!triggers.Contains(c)) { Engine.Send(rb.gameObject, "OnTriggerExit2D", c); Engine.Send(c.gameObject, "OnTriggerExit2D", circle); }
+                if (!triggers.Contains(c)) Tell("OnTriggerExit2D", c, c, circle);
         }
 
         // The nearest surface point of a collider to a circle: its outward normal and the gap
