@@ -217,6 +217,7 @@ public class GameController : MonoBehaviour {
             // This is set before Close so the next ShowInit hides the second-chance button; only
             // one rewarded second chance is allowed per game over.
             GameOverPanel._Instance.hasWatchVidio = true;
+            GameOverPanel._Instance.isWatchingVido = false;
             GameOverPanel._Instance.Close();
             SecendChance();
             TimerUtil.SetTimeOut(0.5f, delegate ()

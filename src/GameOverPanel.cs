@@ -48,8 +48,10 @@ public class GameOverPanel : BasePanel
     #region BasePanel方法
     public override void CloseInit()
     {
-        // A pending countdown callback checks this flag, so a closed panel never triggers a reset.
+        // The countdown is stopped, so a closed panel never triggers a reset; showing it starts a
+        // new one.
         isInGameOver = false;
+        ui_filedImage.DOKill();
     }
     public override void CreateInit()
     {
@@ -82,11 +84,11 @@ public class GameOverPanel : BasePanel
             //观看视频广告
             GameController.awardType = AwardType.chance;
             isWatchingVido = true;
-            // If no video is ready, a new one is requested, but isWatchingVido stays true and the
-            // countdown will not reset the game.
+            // If no video is ready, a new one is requested and the countdown goes on.
             bool getExist = GameController._Instance.adsDemo.ShowRewardBasedVideo();
             if (!getExist)
             {
+                isWatchingVido = false;
                 GameController._Instance.RequestVidioAds();
             }
         });

@@ -205,10 +205,11 @@ public class GamePanel : BasePanel {
         .OnComplete(()=> {
             TimerUtil.SetTimeOut(0.3f, delegate 
             {
-                ui_perfect.transform.DOScale(0f, 0.5f);
-                // The object is hidden at the same moment the shrink starts, so the 0.5 s shrink
-                // is not visible.
-                ui_perfect.gameObject.SetActive(false);
+                ui_perfect.transform.DOScale(0f, 0.5f)
+                .OnComplete(() =>
+                {
+                    ui_perfect.gameObject.SetActive(false);
+                });
             });
         });
     }

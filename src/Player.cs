@@ -44,6 +44,8 @@ public class Player : MonoBehaviour
 
     private bool isAddBall;
     private bool isLockDown;
+    private bool isWaitingReset;
+    private bool isWaitingStop;
 
     private Vector3 ballStartPos;
 
@@ -63,7 +65,7 @@ public class Player : MonoBehaviour
 
     void Update()
     {
-        if (CheckGuiRaycastObjects())
+        if (Input.GetMouseButtonDown(0) && CheckGuiRaycastObjects())
         {
             return;
         }
@@ -128,13 +130,15 @@ public class Player : MonoBehaviour
             float screenLeft = Camera.main.ScreenToWorldPoint(Vector3.zero).x;
             float screenRight = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0, 0)).x;
             // Leaving the screen sideways counts as a lost shot: the ball returns to where the
-            // shot started after half a second.
-            if (transform.position.x < screenLeft || transform.position.x > screenRight)
+            // shot started after half a second, queued once.
+            if (!isWaitingReset && (transform.position.x < screenLeft || transform.position.x > screenRight))
             {
+                isWaitingReset = true;
                 trail.gameObject.SetActive(false);
                 rigidbody.constraints = RigidbodyConstraints2D.FreezeRotation;
                 TimerUtil.SetTimeOut(0.5f, () =>
                 {
+                    isWaitingReset = false;
                     ResetBallPosition();
                     rigidbody.constraints = RigidbodyConstraints2D.None;
                     cameraFollow.ResetFollow();
@@ -149,28 +153,34 @@ public class Player : MonoBehaviour
             }
 
             // Near-zero speed is snapped to zero; the ball is only settled if it is still at zero
-            // 0.5 s later, so a brief stop at the top of a bounce does not end the shot.
+            // 0.5 s later, so a brief stop at the top of a bounce does not end the shot. One check
+            // is pending at a time.
             if (rigidbody.velocity.magnitude <= 0.05f)//小球速度快要为零
             {
                 rigidbody.velocity = Vector2.zero;
-                TimerUtil.SetTimeOut(0.5f, () =>
+                if (!isWaitingStop)
                 {
-                    if (rigidbody.velocity == Vector2.zero)
+                    isWaitingStop = true;
+                    TimerUtil.SetTimeOut(0.5f, () =>
                     {
-                        if (isAddBall)
+                        isWaitingStop = false;
+                        if (rigidbody.velocity == Vector2.zero)
                         {
-                            isAddBall = false;
-                            GameController._Instance.ShootBall();
+                            if (isAddBall)
+                            {
+                                isAddBall = false;
+                                GameController._Instance.ShootBall();
 
+                            }
+                            rigidbody.gravityScale = 0;
+                            rigidbody.velocity = Vector2.zero;
+                            SetBallState(BallState.Normal);
+                            // The resting point becomes the new start, so the next off-screen loss
+                            // returns here.
+                            ballStartPos = this.transform.position;
                         }
-                        rigidbody.gravityScale = 0;
-                        rigidbody.velocity = Vector2.zero;
-                        SetBallState(BallState.Normal);
-                        // The resting point becomes the new start, so the next off-screen loss
-                        // returns here.
-                        ballStartPos = this.transform.position;
-                    }
-                });
+                    });
+                }
             }
         }
     }

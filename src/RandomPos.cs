@@ -53,9 +53,14 @@ public class RandomPos : MonoBehaviour
             }
             currX += 0.5f;
         }
+        // With no dip in reach, the hole goes to the end of the range.
+        if (pointDic.Count == 0)
+        {
+            pointDic.Add(endValue, 0);
+        }
 
         // Candidates are grouped by side-height difference and the flattest group is taken; the
-        // first of its x values wins. With no dip found, First throws.
+        // first of its x values wins.
         var orderDesc = pointDic.Keys.Select(x => new
         {
             x,

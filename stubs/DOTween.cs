@@ -44,6 +44,13 @@ namespace DG.Tweening
             return tween;
         }
 
+        // A killed tween loses its target and is dropped at its next update.
+        internal static void Kill(Component target)
+        {
+            foreach (Tweener t in tweens)
+                if (t.target == target) t.target = null;
+        }
+
         void Update()
         {
             foreach (Tweener t in tweens.ToArray())
@@ -93,6 +100,12 @@ namespace DG.Tweening
         public static Tweener DOScaleX(this Transform t, float endValue, float duration)
         {
             return DOTweenComponent.Add(t, duration, () => t.localScale.x, s => t.localScale = new Vector3(s, t.localScale.y, t.localScale.z), endValue);
+        }
+
+        /// <summary>Stops the target's running tweens without completing them.</summary>
+        public static void DOKill(this Component target)
+        {
+            DOTweenComponent.Kill(target);
         }
 
         public static Tweener DOFade(this Image image, float endValue, float duration)

@@ -112,6 +112,13 @@ public class GameTests
         screen = LostShot();
         Assert.Contains("shots=2", screen);
         Assert.True(Vector3.Distance(rest, Ball) < 0.01f);
+
+        // A shot taken as soon as a lost ball is back flies on and is not counted yet.
+        Run("drag 150 -150");
+        while (Game.player.ballState == BallState.Move) Run("wait 0.02");
+        screen = Run("drag -50 -30", "wait 0.1");
+        Assert.Contains("shots=3", screen);
+        Assert.True(Ball.x > rest.x + 0.5f);
     }
 
     [Fact]
@@ -196,18 +203,19 @@ public class GameTests
         Game.RequestVidioAds();
         for (int i = 0; i < 4; i++) screen = LostShot();
         Assert.Contains("GameOverPanel: [restartBtn]", screen);
+        Assert.Contains("state=Start ", Run("wait 4"));
     }
 
     [Fact]
-    public void TheCountdownDoesNotResetWhileAVideoIsAwaited()
+    public void ASecondChanceTapWithNoVideoReadyRequestsOneAndTheCountdownGoesOn()
     {
         Launch();
         Run("click startBtn");
         Game.adsDemo.isVideoLoaded = false;
         for (int i = 0; i < 4; i++) LostShot();
-        Run("click secondBtn", "wait 5");
-        Assert.Equal(GameState.GameOver, Game.GameState);
-        Assert.Contains("state=Game ", Run("click secondBtn"));
+        Run("click secondBtn");
+        Assert.True(Game.adsDemo.isVideoLoaded);
+        Assert.Contains("state=Start ", Run("wait 4"));
     }
 
     [Fact]
@@ -320,6 +328,11 @@ public class GameTests
         Game.player.transform.position = new Vector3(5, 27, 0);
         Game.randomPos.GetRandomPos();
         Assert.Equal(26f, Game.Hole.transform.position.x);
+
+        // With no dip in reach the hole goes to the end of the range, 4 units inside the screen.
+        ground.points = new[] { new Vector2(-50, 30), new Vector2(0, 30) };
+        Game.randomPos.GetRandomPos();
+        Assert.Equal(Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0, 0)).x - 4, Game.Hole.transform.position.x, 3);
     }
 
     [Fact]
