@@ -86,7 +86,7 @@ public class MapManager : MonoBehaviour
 
     private void GenerateNextTerrain2D(Vector3 terrainPos)
     {
-        GameObject terrainClone = (GameObject)Instantiate(currTerrain, terrainPos, Quaternion.identity, transform);
+        GameObject terrainClone = Instantiate(currTerrain, terrainPos, Quaternion.identity, transform);
         TerrainEditor2D editor2D = terrainClone.GetComponent<TerrainEditor2D>();
         editor2D.RndAmplitude = 6;
         editor2D.RndHillsCount = 6;
@@ -96,7 +96,7 @@ public class MapManager : MonoBehaviour
         {
             // Seeding from the previous segment's last vertex keeps adjacent segments joined
             // without a step at the seam.
-            editor2D.RandomizeTerrain(terrainList[terrainList.Count - 1].GetComponent<TerrainEditor2D>().GetLastVertexPos());
+            editor2D.RandomizeTerrain(terrainList[terrainList.Count - 1].GetLastVertexPos());
         }
         else
         {

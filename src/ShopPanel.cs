@@ -91,7 +91,7 @@ public class ShopPanel : BasePanel
             }
             for (int i = 0; i < sceneDatas.dataArray.Length; i++)
             {
-                MapItem item = (MapItem)GameObject.Instantiate(mapPrefabItem, Vector3.zero, Quaternion.identity, ui_mapsTR);
+                MapItem item = GameObject.Instantiate(mapPrefabItem, Vector3.zero, Quaternion.identity, ui_mapsTR);
                 item.transform.localPosition = Vector3.zero;
                 item.transform.localScale = Vector3.one;
                 item.InitPro(sceneDatas.dataArray[i]);
@@ -150,7 +150,7 @@ public class ShopPanel : BasePanel
             }
             for (int i = 0; i < ballInfo.dataArray.Length; i++)
             {
-                BallItem item = (BallItem)GameObject.Instantiate(ballPrefabItem, Vector3.zero, Quaternion.identity, ui_ballsTR);
+                BallItem item = GameObject.Instantiate(ballPrefabItem, Vector3.zero, Quaternion.identity, ui_ballsTR);
                 item.transform.localPosition = Vector3.zero;
                 item.transform.localScale = Vector3.one;
                 item.InitPro(ballInfo.dataArray[i]);
