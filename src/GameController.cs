@@ -254,16 +254,15 @@ public class GameController : MonoBehaviour {
     }
     public void CutCoin(int count, System.Action CallBack = null)
     {
-        int count2 = this.Coin;
         // If there are not enough coins, nothing is charged or saved and CallBack never runs, so
         // any purchase made through it silently fails.
-        if (count2 - count < 0)
+        if (this.Coin - count < 0)
         {
             return;
         }
         else
         {
-            this.Coin = count2 - count;
+            this.Coin -= count;
         }
         PlayerPrefs.SetInt("Coin", this.Coin);
         GamePanel._Instance.SetGoldNumAnimation(-count, this.Coin);

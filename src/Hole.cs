@@ -61,7 +61,7 @@ public class Hole : MonoBehaviour {
         if (isShow)
         {
             //重新设置位置
-            Vector3 point = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
+            Vector3 point = Camera.main.ScreenToWorldPoint(Vector3.zero);
             // The pointer sits 1.53 units above the bottom edge of the screen, lined up with the
             // hole on X.
             pointer.transform.position = new Vector3(transform.position.x, point.y + 1.53f, 0);

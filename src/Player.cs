@@ -89,8 +89,8 @@ public class Player : MonoBehaviour
             currDirection.z = 0;
 
             line.transform.right = -currDirection.normalized;
-            Vector3 startPos = currMousePos - lastMousePos;
-            float distance = startPos.magnitude;
+            Vector3 dragVector = currMousePos - lastMousePos;
+            float distance = dragVector.magnitude;
             // Every 20 pixels of drag adds one power step, clamped to 10; e.g. 150 px gives 8
             // (rounded), speed 24.
             int force = Convert.ToInt32(distance / 20);

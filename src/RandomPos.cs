@@ -61,14 +61,12 @@ public class RandomPos : MonoBehaviour
 
         // Candidates are grouped by side-height difference and the flattest group is taken; the
         // first of its x values wins.
-        var orderDesc = pointDic.Keys.Select(x => new
+        var flattestXs = pointDic.Keys.Select(x => new
         {
             x,
             y = pointDic[x]
         }).GroupBy(x => x.y).OrderBy(x => x.Key).First().Select(x => x.x);
-        List<float> temps = orderDesc.ToList();
-
-        currX = temps[0];
+        currX = flattestXs.First();
         Vector3 pos1 = new Vector3(currX, transform.position.y, transform.position.z);
         transform.position = pos1;
         GetHitPoint(out leftPoint, out middlePoint, out rightPoint);
